@@ -16,6 +16,7 @@ namespace BriveTec
         {
             set
             {
+                Navigate(value);
             }
         }
         /// <summary>
@@ -50,6 +51,7 @@ WS_SYSMENU = 0x80000;
                 SetWindowLong(hwnd, GWL_STYLE, GetWindowLong(hwnd, GWL_STYLE) & ~WS_SYSMENU);
             }
             catch { }
+            Navigate(url);
         }
         private void txtUrl_KeyUp(object sender, KeyEventArgs e)
         {

@@ -23,7 +23,7 @@ namespace BriveTec.Api
                 headers.Add("X-API-Key", apiUser);
             try
             {
-                responseText = await ExecutetRequestInternal<string>(method, apiUrl, json, headers);
+                responseText = await ExecuteRequestInternal(method, apiUrl, json, headers);
             }
             catch (Exception ex)
             {
