@@ -69,16 +69,7 @@ namespace BriveTec
                     return;
                 }
                 int code = 200;
-                string body;
-                try
-                {
-                    body = Answer(context.Request, ref code);
-                }
-                catch (Exception ex)
-                {
-                    code = 500;
-                    body = ex.Message;
-                }
+                string body = Answer(context.Request, ref code);
                 byte[] bytes = Encoding.UTF8.GetBytes(body);
                 context.Response.StatusCode = code;
                 context.Response.ContentType = body.StartsWith("{") || body.StartsWith("[") ? "application/json" : "text/plain";
