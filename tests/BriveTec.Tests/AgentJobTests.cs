@@ -1,6 +1,5 @@
 using BriveTec.Api;
 using BriveTec.Models;
-using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
