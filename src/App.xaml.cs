@@ -61,8 +61,8 @@ namespace BriveTec
         }
 
         /// <summary>
-        /// Shows the assembly name and version; failures while showing are swallowed so this
-        /// handler never throws.
+        /// Shows the assembly name and version, the source and the exception's details; failures
+        /// while showing are swallowed so this handler never throws.
         /// </summary>
         private void LogUnhandledException(Exception exception, string source)
         {
@@ -70,7 +70,7 @@ namespace BriveTec
             try
             {
                 System.Reflection.AssemblyName assemblyName = System.Reflection.Assembly.GetExecutingAssembly().GetName();
-                message = $"Unhandled exception in {assemblyName.Name} v{assemblyName.Version}";
+                message = $"Unhandled exception in {assemblyName.Name} v{assemblyName.Version} ({source}): {Helper.GetExceptionDetails(exception)}";
                 Helper.ShowErrorMessage("Error: " + message);
             }
             catch (Exception)

@@ -165,11 +165,11 @@ namespace BriveTec
                                     {
                                         attempts++;
                                         if (attempts > 30) break;
-                                        // This sleep holds the window's own thread, so the window
-                                        // freezes during each wait. Thirty attempts bound the wait
-                                        // at about 60 s. If the limit is hit, LoggedIn is left as
-                                        // it was and the next tick corrects it.
-                                        System.Threading.Thread.Sleep(TimeSpan.FromSeconds(2));
+                                        // The wait is awaited, so the window stays responsive.
+                                        // Thirty attempts bound the wait at about 60 s. If the
+                                        // limit is hit, LoggedIn is left as it was and the next
+                                        // tick corrects it.
+                                        await System.Threading.Tasks.Task.Delay(TimeSpan.FromSeconds(2));
                                         status = await client.GetStatus();
 
                                     } while (status.LoginState != "Logout");
@@ -200,7 +200,7 @@ namespace BriveTec
                                     {
                                         attempts++;
                                         if (attempts > 30) break;
-                                        System.Threading.Thread.Sleep(TimeSpan.FromSeconds(2));
+                                        await System.Threading.Tasks.Task.Delay(TimeSpan.FromSeconds(2));
                                         status = await client.GetStatus();
 
                                     } while (status.LoginState != "Login");
@@ -220,8 +220,9 @@ namespace BriveTec
                         Helper.ShowErrorMessage("Preferences could not be saved. " + prefResult.Message);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Helper.ShowErrorMessage(Helper.GetExceptionDetails(ex));
             }
             finally
             {
@@ -337,7 +338,7 @@ namespace BriveTec
                                 if (loginTime != DateTime.MinValue)
                                 {
                                     var dif = DateTime.Now - loginTime;
-                                    this.tbActiveTime.Text = string.Format("Active Time {0}h: {1}m {2}s", dif.Hours, dif.Minutes, dif.Seconds);
+                                    this.tbActiveTime.Text = string.Format("Active Time {0}h: {1}m {2}s", (int)dif.TotalHours, dif.Minutes, dif.Seconds);
                                 }
                             }
                         }

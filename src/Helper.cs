@@ -104,6 +104,7 @@ namespace BriveTec
             // fills the output pipe.
             string output = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
+            process.Close();
             return output;
 
         }
@@ -140,7 +141,10 @@ namespace BriveTec
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
             if (waitToFinish)
+            {
                 process.WaitForExit();
+                process.Close();
+            }
             else
             {
                 // Without waiting, the child gets three seconds, and Close then releases this
@@ -186,7 +190,7 @@ namespace BriveTec
         }
         /// <summary>
         /// Reads the ProgId's open command, lowercases it, drops quotes and cuts after the last
-        /// ".exe", e.g. "c:\x\b.exe -- %1" gives "c:\x\b.exe"; any failure gives "".
+        /// ".exe", e.g. "c:\x\b.exe -- %1" gives "c:\x\b.exe"; no ".exe" or any failure gives "".
         /// </summary>
         private string GetDefaultBrowser(object progId)
         {
@@ -203,7 +207,7 @@ namespace BriveTec
                     // GetValue(null) reads the key's default value; if it is missing, ToString
                     // throws and the empty catch returns "".
                     registryKey = key.GetValue(null).ToString().ToLower().Replace("\"", "");
-                    if (!registryKey.EndsWith(".exe"))
+                    if (registryKey.Contains(".exe"))
                     {
                         registryKey = registryKey.Substring(0, (registryKey.LastIndexOf(".exe", StringComparison.Ordinal) + ".exe".Length));
                         return registryKey;

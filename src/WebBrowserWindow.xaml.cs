@@ -27,14 +27,21 @@ namespace BriveTec
 WS_SYSMENU = 0x80000;
         public void Navigate(string url)
         {
-            wbSample.Navigate(url);
+            try
+            {
+                wbSample.Navigate(url);
+            }
+            catch (Exception ex)
+            {
+                Helper.ShowErrorMessage("Could not browse the url '" + url + "'. " + Helper.GetExceptionDetails(ex));
+            }
         }
         public WebBrowserWindow()
         {
             InitializeComponent();
             try
             {
-                var hwnd = new WindowInteropHelper(this).Handle;
+                var hwnd = new WindowInteropHelper(this).EnsureHandle();
 
                 // Masks out only WS_SYSMENU and keeps every other current style bit.
                 SetWindowLong(hwnd, GWL_STYLE, GetWindowLong(hwnd, GWL_STYLE) & ~WS_SYSMENU);
@@ -46,7 +53,7 @@ WS_SYSMENU = 0x80000;
             InitializeComponent();
             try
             {
-                var hwnd = new WindowInteropHelper(this).Handle;
+                var hwnd = new WindowInteropHelper(this).EnsureHandle();
 
                 SetWindowLong(hwnd, GWL_STYLE, GetWindowLong(hwnd, GWL_STYLE) & ~WS_SYSMENU);
             }
@@ -56,7 +63,7 @@ WS_SYSMENU = 0x80000;
         private void txtUrl_KeyUp(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Return)
-                wbSample.Navigate(txtUrl.Text);
+                Navigate(txtUrl.Text);
         }
 
         /// <summary>
@@ -102,7 +109,7 @@ WS_SYSMENU = 0x80000;
 
         private void GoToPage_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            wbSample.Navigate(txtUrl.Text);
+            Navigate(txtUrl.Text);
         }
         /// <summary>
         /// 32-bit style call; window style flags fit in an int.

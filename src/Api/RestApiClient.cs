@@ -81,7 +81,7 @@ namespace BriveTec.Api
             var url = ApiUrl + "/oper/query/tunnels";
             result.Message = await HttpClientWrapper.ExecuteGetRequest(url, ApiUser);
             // If the response is not null, then the service is running and the REST API client retrieved a response
-            if (result.Message.Contains("id"))
+            if (result.Message.TrimStart().StartsWith("["))
             {
                 result.Tunnels = JsonConvert.DeserializeObject<ObservableCollection<Tunnel>>(result.Message);
                 result.Success = true;
@@ -120,7 +120,7 @@ namespace BriveTec.Api
             var url = ApiUrl + "/oper/query/overlayRoutes";
             result.Message = await HttpClientWrapper.ExecuteGetRequest(url, ApiUser);
             // If the response is not null, then the service is running and the REST API client retrieved a response
-            if (result.Message.Contains("id"))
+            if (result.Message.TrimStart().StartsWith("["))
             {
                 result.OverlayRoutes = JsonConvert.DeserializeObject<ObservableCollection<OverlayRoute>>(result.Message);
                 result.Success = true;
@@ -151,7 +151,7 @@ namespace BriveTec.Api
             var url = ApiUrl + "/oper/query/version";
             result.Message = await HttpClientWrapper.ExecuteGetRequest(url, ApiUser);
             // If the response is not null, then the service is running and the REST API client retrieved a response
-            if (result.Message.ToLower().Contains("version"))
+            if (!result.Message.StartsWith("Error: ") && result.Message.ToLower().Contains("version"))
             {
                 result = JsonConvert.DeserializeObject<VersionInfo>(result.Message);
                 result.Success = true;

@@ -16,6 +16,12 @@ namespace BriveTec.Tests
     public class AgentJobTests
     {
         readonly RestApiClient Client = new RestApiClient("http://localhost:9091", "");
+        readonly RestApiClient EmptyClient;
+
+        public AgentJobTests(AgentFixture fixture)
+        {
+            EmptyClient = new RestApiClient(fixture.EmptyAgentUrl, "");
+        }
 
         [Fact]
         public async Task StatusComesFromTheAgent()
@@ -62,6 +68,10 @@ namespace BriveTec.Tests
             Assert.Equal(4, tunnel.TransmitedPackets);
             Assert.Equal(1024, tunnel.ReceivedBytes);
             Assert.Equal(2, tunnel.ReceivedPackets);
+
+            tunnels = await EmptyClient.GetTunnels();
+            Assert.True(tunnels.Success);
+            Assert.Equal(0, tunnels.Count);
         }
 
         [Fact]
@@ -83,6 +93,10 @@ namespace BriveTec.Tests
             OverlayRouteCollection routes = await Client.GetOverlayRoutes();
             Assert.True(routes.Success);
             Assert.Equal("198.51.100.0/24 via 192.0.2.1", Assert.Single(routes.OverlayRoutes).Data);
+
+            routes = await EmptyClient.GetOverlayRoutes();
+            Assert.True(routes.Success);
+            Assert.Equal(0, routes.Count);
         }
 
         [Fact]
@@ -92,6 +106,10 @@ namespace BriveTec.Tests
             Assert.True(version.Success);
             Assert.Equal("2.1.0", version.Version);
             Assert.Equal("BriveTec", version.Copyright);
+
+            version = await new RestApiClient("http://localhost:9091/none", "").GetVersion();
+            Assert.False(version.Success);
+            Assert.StartsWith("Error: NotFound", version.Message);
         }
 
         [Fact]
