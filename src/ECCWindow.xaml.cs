@@ -31,7 +31,7 @@ namespace BriveTec
         private BitmapImage appicon_r = null;
         private BitmapImage appicon_g = null;
 
-        WebBrowserWindow w = null;
+        WebBrowserWindow browserWindow = null;
 
         BriveTec.Models.Preference LastPreference = null;
 

@@ -47,7 +47,7 @@ namespace BriveTec
         /// The cookie file sits beside the assembly, so writing it needs write access to the
         /// install folder.
         /// </summary>
-        public static string GetCookeFilePath()
+        public static string GetCookieFilePath()
         {
             string appPath = "";
             // Gets the Assembly that is currently being executed.
@@ -60,10 +60,10 @@ namespace BriveTec
 
             return appPath;
         }
-        public static bool CookeFileExists()
+        public static bool CookieFileExists()
         {
-            string cookeFileName = GetCookeFilePath();
-            return File.Exists(cookeFileName);
+            string cookieFileName = GetCookieFilePath();
+            return File.Exists(cookieFileName);
         }
         /// <summary>
         /// Appends the inner message only when the outer text doesn't already hold it, e.g. "A"

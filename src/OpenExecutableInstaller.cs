@@ -77,9 +77,9 @@ namespace BriveTec
         {
             try
             {
-                using (var serviceControler = new System.ServiceProcess.ServiceController(GlobalConfig.ServiceName))
+                using (var serviceController = new System.ServiceProcess.ServiceController(GlobalConfig.ServiceName))
                 {
-                    serviceControler.Start();
+                    serviceController.Start();
                 }
             }
             catch (Exception ex)

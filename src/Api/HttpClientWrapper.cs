@@ -39,7 +39,7 @@ namespace BriveTec.Api
                 headers.Add("X-API-Key", apiUser);
             try
             {
-                responseText = await ExecutetRequestInternal<T>(method, apiUrl, obj, headers);
+                responseText = await ExecuteRequestInternal<T>(method, apiUrl, obj, headers);
             }
             catch (Exception ex)
             {
@@ -58,7 +58,7 @@ namespace BriveTec.Api
                 headers.Add("X-API-Key", apiUser);
             try
             {
-                responseText = await ExecutetRequestInternal<string>(HttpMethod.Get, apiUrl, "", headers);
+                responseText = await ExecuteRequestInternal<string>(HttpMethod.Get, apiUrl, "", headers);
             }
             catch (Exception ex)
             {
@@ -118,7 +118,7 @@ namespace BriveTec.Api
         /// POST and PUT serialize the object as JSON; GET and DELETE ignore it. Headers go on the
         /// client, which lives only for this call.
         /// </summary>
-        static async Task<string> ExecutetRequestInternal<T>(HttpMethod method, string url, T user, Dictionary<string, string> headers) where T : class
+        static async Task<string> ExecuteRequestInternal<T>(HttpMethod method, string url, T obj, Dictionary<string, string> headers) where T : class
         {
             string responseText = "";
 
@@ -134,9 +134,9 @@ namespace BriveTec.Api
                     _Client.DefaultRequestHeaders.Add(head.Key, head.Value);
                 }
                 if (method == HttpMethod.Post)
-                    response = await _Client.PostAsJsonAsync(url, user);
+                    response = await _Client.PostAsJsonAsync(url, obj);
                 else if (method == HttpMethod.Put)
-                    response = await _Client.PutAsJsonAsync(url, user);
+                    response = await _Client.PutAsJsonAsync(url, obj);
                 else if (method == HttpMethod.Get)
                     response = await _Client.GetAsync(url);
                 else if (method == HttpMethod.Delete)
