@@ -86,7 +86,7 @@ namespace BriveTec
         }
         private async System.Threading.Tasks.Task PopulateLoginURLs()
         {
-            BriveTec.Api.RestApiClient client = new Api.RestApiClient("http://localhost:9091", "");
+            BriveTec.Api.RestApiClient client = new Api.RestApiClient(GlobalConfig.ApiURL, "");
 
             this.LastPreference = await client.GetPreferences();
 
@@ -126,7 +126,7 @@ namespace BriveTec
             {
                 this.dispatcherTimer.IsEnabled = false;
                 this.dispatcherTimer.Stop();
-                BriveTec.Api.RestApiClient client = new Api.RestApiClient("http://localhost:9091", "");
+                BriveTec.Api.RestApiClient client = new Api.RestApiClient(GlobalConfig.ApiURL, "");
 
                 this.btnLogin.IsEnabled = false;
 
@@ -172,10 +172,10 @@ namespace BriveTec
                                         await System.Threading.Tasks.Task.Delay(TimeSpan.FromSeconds(2));
                                         status = await client.GetStatus();
 
-                                    } while (status.LoginState != "Logout");
+                                    } while (status.LoginState != LoginStates.Logout);
                                 }
 
-                                if (status.LoginState == "Logout")
+                                if (status.LoginState == LoginStates.Logout)
                                 {
                                     this.LoggedIn = false;
                                     SetLoginImages(false);
@@ -203,10 +203,10 @@ namespace BriveTec
                                         await System.Threading.Tasks.Task.Delay(TimeSpan.FromSeconds(2));
                                         status = await client.GetStatus();
 
-                                    } while (status.LoginState != "Login");
+                                    } while (status.LoginState != LoginStates.Login);
                                 }
 
-                                if (status.LoginState == "Login")
+                                if (status.LoginState == LoginStates.Login)
                                 {
                                     this.LoggedIn = true;
                                     SetLoginImages(true);
@@ -245,7 +245,7 @@ namespace BriveTec
                 // an exception.
                 this.dispatcherTimer.IsEnabled = false;
                 this.dispatcherTimer.Stop();
-                BriveTec.Api.RestApiClient client = new Api.RestApiClient("http://localhost:9091", "");
+                BriveTec.Api.RestApiClient client = new Api.RestApiClient(GlobalConfig.ApiURL, "");
 
 
                 var status = await client.GetStatus();
@@ -281,7 +281,7 @@ namespace BriveTec
 
                     // Only "Login" counts as logged in. "Logout in progress" disables the button.
                     // Any other state is shown as logged out.
-                    if (status.LoginState == "Login")
+                    if (status.LoginState == LoginStates.Login)
                     {
                         this.btnLogin.IsEnabled = true;
                         if (!string.IsNullOrEmpty(status.LoginEventTime))
@@ -307,7 +307,7 @@ namespace BriveTec
                             }
                         }
                         this.btnLogin.Content = "Logout";
-                        btnLogin.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ECECEC"));
+                        btnLogin.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(GlobalConfig.LogoutBGColorCode));
                         btnLogin.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFFFFF"));
 
                         this.tbLoggedIn.Text = "Logged In";
@@ -343,7 +343,7 @@ namespace BriveTec
                             }
                         }
                     }
-                    else if (status.LoginState == "Logout in progress")
+                    else if (status.LoginState == LoginStates.LogoutInProgress)
                     {
                         this.btnLogin.IsEnabled = false;
                         this.tbReadyToConnect.Text = status.LoginState;
@@ -374,7 +374,7 @@ namespace BriveTec
                         this.tbReadyToConnect.Text = "Ready to connect";
                         this.tbLoggedIn.Text = "Logged Out";
                         this.btnLogin.Content = "Login";
-                        btnLogin.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#48A6F6"));
+                        btnLogin.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(GlobalConfig.LoginBGColorCode));
                         btnLogin.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#000000"));
 
                         this.cbConnectURLs.Visibility = Visibility.Visible;
@@ -531,7 +531,7 @@ namespace BriveTec
         {
             try
             {
-                BriveTec.Api.RestApiClient client = new Api.RestApiClient("http://localhost:9091", "");
+                BriveTec.Api.RestApiClient client = new Api.RestApiClient(GlobalConfig.ApiURL, "");
                 await client.ClearMessages();
             }
             catch (Exception)
@@ -629,12 +629,12 @@ namespace BriveTec
             {
                 if (!string.IsNullOrEmpty(this.cbConnectURLs.Text))
                 {
-                    BriveTec.Api.RestApiClient client = new Api.RestApiClient("http://localhost:9091", "");
+                    BriveTec.Api.RestApiClient client = new Api.RestApiClient(GlobalConfig.ApiURL, "");
 
 
                     var status = await client.GetStatus();
 
-                    if (status.LoginState == "Login")
+                    if (status.LoginState == LoginStates.Login)
                     {
                         var user = status.LoginUserName;
                         if (!string.IsNullOrEmpty(user))

@@ -42,7 +42,7 @@ namespace BriveTec
             {
                 // "AssemblyPath" is the setup host's path to this assembly; no working directory
                 // is set, so the tool inherits the setup host's and gets the .inf by full path.
-                string exePath = Path.Combine(Path.GetDirectoryName(Context.Parameters["AssemblyPath"]), "drivers\\windows\\wintapdrv\\taputil.exe");
+                string exePath = Path.Combine(Path.GetDirectoryName(Context.Parameters["AssemblyPath"]), "drivers\\windows\\wintapdrv\\" + GlobalConfig.TapInstall);
                 var cmdOut = Helper.ExecCmdWithOutput(exePath, "install \"" + Path.Combine(Path.GetDirectoryName(exePath), "OemVista.inf") + "\" tap0901");
                 if (!Helper.CheckIfDriverAlreadyInstalled(cmdOut))
                 {

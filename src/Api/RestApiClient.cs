@@ -27,7 +27,7 @@ namespace BriveTec.Api
         public async Task<Status> GetStatus()
         {
             Status result = new Status();
-            var url = ApiUrl + "/oper/query/status";
+            var url = ApiUrl + ApiEndpoints.Status;
             result.Message = await HttpClientWrapper.ExecuteGetRequest(url, ApiUser);
             // If the response is not null, then the service is running and the REST API client retrieved a response
             if (result.Message.Contains("publicIp"))
@@ -44,7 +44,7 @@ namespace BriveTec.Api
         public async Task<Preference> GetPreferences()
         {
             Preference result = new Preference();
-            var url = ApiUrl + "/oper/preferences";
+            var url = ApiUrl + ApiEndpoints.Preferences;
             result.Message = await HttpClientWrapper.ExecuteGetRequest(url, ApiUser);
             // If the response is not null, then the service is running and the REST API client retrieved a response
             if (result.Message.Contains("logLevel"))
@@ -61,7 +61,7 @@ namespace BriveTec.Api
             OperationResult result = new OperationResult();
             // Rejecting a save below relies on the echoed body containing "logLevel".
             string json = JsonConvert.SerializeObject(obj);
-            var url = ApiUrl + "/oper/preferences";
+            var url = ApiUrl + ApiEndpoints.Preferences;
             result.Message = await HttpClientWrapper.ExecuteRequest<Preference>(url, ApiUser, obj, HttpMethod.Post);
             // If the response is not null, then the service is running and the REST API client retrieved a response
             if (result.Message.Contains("logLevel"))
@@ -78,7 +78,7 @@ namespace BriveTec.Api
         public async Task<TunnelCollection> GetTunnels()
         {
             TunnelCollection result = new TunnelCollection();
-            var url = ApiUrl + "/oper/query/tunnels";
+            var url = ApiUrl + ApiEndpoints.Tunnels;
             result.Message = await HttpClientWrapper.ExecuteGetRequest(url, ApiUser);
             // If the response is not null, then the service is running and the REST API client retrieved a response
             if (result.Message.TrimStart().StartsWith("["))
@@ -93,7 +93,7 @@ namespace BriveTec.Api
         public async Task<MessageCollection> GetMessages()
         {
             MessageCollection result = new MessageCollection();
-            var url = ApiUrl + "/oper/messages";
+            var url = ApiUrl + ApiEndpoints.Messages;
             result.Message = await HttpClientWrapper.ExecuteGetRequest(url, ApiUser);
             // If the response is not null, then the service is running and the REST API client retrieved a response
             if (!String.IsNullOrEmpty(result.Message))
@@ -117,7 +117,7 @@ namespace BriveTec.Api
         public async Task<OverlayRouteCollection> GetOverlayRoutes()
         {
             OverlayRouteCollection result = new OverlayRouteCollection();
-            var url = ApiUrl + "/oper/query/overlayRoutes";
+            var url = ApiUrl + ApiEndpoints.OverlayRoutes;
             result.Message = await HttpClientWrapper.ExecuteGetRequest(url, ApiUser);
             // If the response is not null, then the service is running and the REST API client retrieved a response
             if (result.Message.TrimStart().StartsWith("["))
@@ -132,7 +132,7 @@ namespace BriveTec.Api
         public async Task<OperationResult> ClearMessages()
         {
             OperationResult result = new OperationResult();
-            var url = ApiUrl + "/oper/clear-messages";
+            var url = ApiUrl + ApiEndpoints.ClearMessages;
             // The empty result object itself is sent as the POST body. Only a reply containing
             // "Messages Cleared" counts as success.
             result.Message = await HttpClientWrapper.ExecuteRequest<OperationResult>(url, ApiUser, result, HttpMethod.Post);
@@ -148,7 +148,7 @@ namespace BriveTec.Api
         public async Task<VersionInfo> GetVersion()
         {
             VersionInfo result = new VersionInfo();
-            var url = ApiUrl + "/oper/query/version";
+            var url = ApiUrl + ApiEndpoints.Version;
             result.Message = await HttpClientWrapper.ExecuteGetRequest(url, ApiUser);
             // If the response is not null, then the service is running and the REST API client retrieved a response
             if (!result.Message.StartsWith("Error: ") && result.Message.ToLower().Contains("version"))
@@ -163,7 +163,7 @@ namespace BriveTec.Api
         public async Task<OperationResult> Login()
         {
             OperationResult result = new OperationResult();
-            var url = ApiUrl + "/login";
+            var url = ApiUrl + ApiEndpoints.Login;
             if (ApiUrl != null)
             {
                 Helper helper = new Helper();
@@ -184,7 +184,7 @@ namespace BriveTec.Api
         public async Task<OperationResult> Logout()
         {
             OperationResult result = new OperationResult();
-            var url = ApiUrl + "/logout";
+            var url = ApiUrl + ApiEndpoints.Logout;
             if (ApiUrl != null)
             {
                 Helper helper = new Helper();
