@@ -33,9 +33,7 @@ namespace BriveTec
         /// </summary>
         bool IsAppRunning()
         {
-            bool isRunning = false;
-            if (System.Diagnostics.Process.GetProcessesByName(System.Diagnostics.Process.GetCurrentProcess().ProcessName).Length > 1) isRunning = true;
-            return isRunning;
+            return System.Diagnostics.Process.GetProcessesByName(System.Diagnostics.Process.GetCurrentProcess().ProcessName).Length > 1;
         }
 
         private void SetupExceptionHandling()

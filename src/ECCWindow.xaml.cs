@@ -57,22 +57,20 @@ namespace BriveTec
             {
                 ClearUI();
 
-                string strUri1 = string.Format("pack://application:,,,/BriveTec;component/Assets/authorized-i.png");
-                string strUri2 = string.Format("pack://application:,,,/BriveTec;component/Assets/authorized-i-h.png");
-                this.authorized_i = new BitmapImage(new Uri(strUri1));
-                this.authorized_i_h = new BitmapImage(new Uri(strUri2));
+                this.authorized_i = new BitmapImage(new Uri("pack://application:,,,/BriveTec;component/Assets/authorized-i.png"));
+                this.authorized_i_h = new BitmapImage(new Uri("pack://application:,,,/BriveTec;component/Assets/authorized-i-h.png"));
 
-                this.account_r = new BitmapImage(new Uri(string.Format("pack://application:,,,/BriveTec;component/Assets/account_r.png")));
-                this.account_g = new BitmapImage(new Uri(string.Format("pack://application:,,,/BriveTec;component/Assets/account_g.png")));
+                this.account_r = new BitmapImage(new Uri("pack://application:,,,/BriveTec;component/Assets/account_r.png"));
+                this.account_g = new BitmapImage(new Uri("pack://application:,,,/BriveTec;component/Assets/account_g.png"));
 
-                this.heartbeat_r = new BitmapImage(new Uri(string.Format("pack://application:,,,/BriveTec;component/Assets/heartbeat_r.png")));
-                this.heartbeat_g = new BitmapImage(new Uri(string.Format("pack://application:,,,/BriveTec;component/Assets/heartbeat_g.png")));
+                this.heartbeat_r = new BitmapImage(new Uri("pack://application:,,,/BriveTec;component/Assets/heartbeat_r.png"));
+                this.heartbeat_g = new BitmapImage(new Uri("pack://application:,,,/BriveTec;component/Assets/heartbeat_g.png"));
 
-                this.tunnel_r = new BitmapImage(new Uri(string.Format("pack://application:,,,/BriveTec;component/Assets/tunnel_r.png")));
-                this.tunnel_g = new BitmapImage(new Uri(string.Format("pack://application:,,,/BriveTec;component/Assets/tunnel_g.png")));
+                this.tunnel_r = new BitmapImage(new Uri("pack://application:,,,/BriveTec;component/Assets/tunnel_r.png"));
+                this.tunnel_g = new BitmapImage(new Uri("pack://application:,,,/BriveTec;component/Assets/tunnel_g.png"));
 
-                this.appicon_g = new BitmapImage(new Uri(string.Format("pack://application:,,,/BriveTec;component/caldarex.ico")));
-                this.appicon_r = new BitmapImage(new Uri(string.Format("pack://application:,,,/BriveTec;component/caldarex_r.ico")));
+                this.appicon_g = new BitmapImage(new Uri("pack://application:,,,/BriveTec;component/caldarex.ico"));
+                this.appicon_r = new BitmapImage(new Uri("pack://application:,,,/BriveTec;component/caldarex_r.ico"));
 
                 this.Icon = appicon_g;
 

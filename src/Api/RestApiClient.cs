@@ -60,7 +60,6 @@ namespace BriveTec.Api
         {
             OperationResult result = new OperationResult();
             // Rejecting a save below relies on the echoed body containing "logLevel".
-            string json = JsonConvert.SerializeObject(obj);
             var url = ApiUrl + ApiEndpoints.Preferences;
             result.Message = await HttpClientWrapper.ExecuteRequest<Preference>(url, ApiUser, obj, HttpMethod.Post);
             // If the response is not null, then the service is running and the REST API client retrieved a response
